@@ -169,9 +169,9 @@ namespace Nano3FactorySettings
 					&& res.Length > 0
 					&& (bool)res[0])
 				{
-					factorySettingsOnline.ExecuteFactorySettingsService(FactorySettingsOnline.FactorySettingsOnlineMode.GENERATE_ZIP);
-					result = (res.Length > 0) && (((bool)res[0]) == true);
-					m_ErrorMessage = Resources.ErrorNoError;
+					res = factorySettingsOnline.ExecuteFactorySettingsService(FactorySettingsOnline.FactorySettingsOnlineMode.GENERATE_ZIP);
+					result = (res != null) && (res.Length > 0) && (((bool)res[0]) == true);
+					m_ErrorMessage = result ? Resources.ErrorNoError : Resources.ErrorOnlineSave;
 				}
 			}
 
