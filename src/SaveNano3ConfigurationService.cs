@@ -170,7 +170,7 @@ namespace Nano3FactorySettings
 					&& (bool)res[0])
 				{
 					res = factorySettingsOnline.ExecuteFactorySettingsService(FactorySettingsOnline.FactorySettingsOnlineMode.GENERATE_ZIP);
-					result = (res != null) && (res.Length > 0) && (((bool)res[0]) == true);
+					result = (res != null) && (res.Length > 0) && (bool)res[0];
 					m_ErrorMessage = result ? Resources.ErrorNoError : Resources.ErrorOnlineSave;
 				}
 			}
