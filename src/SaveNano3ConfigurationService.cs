@@ -130,13 +130,9 @@ namespace Nano3FactorySettings
 			if (factorySettingsOnline.IsOnline())
 			{
 
-				FactorySettingsMode currentmode;
-
 				object[] res = null;
 
-				currentmode = factorySettingsOnline.GetFactorySettingsMode();
-
-				switch (currentmode)
+				switch (factorySettingsOnline.GetFactorySettingsMode())
 				{
 					case FactorySettingsMode.DRIVE:
 						res = factorySettingsOnline.ExecuteFactorySettingsService(FactorySettingsOnline.FactorySettingsOnlineMode.SAVE);
@@ -223,11 +219,7 @@ namespace Nano3FactorySettings
 
 		private bool AskForSave(object param)
 		{
-			AskForFactorySettingsScreen.ModalResult result;
-
-			result = AskForFactorySettingsScreen.ShowModal(kernel, param);
-
-			return (result == AskForFactorySettingsScreen.ModalResult.OK);
+			return (AskForFactorySettingsScreen.ShowModal(kernel, param) == AskForFactorySettingsScreen.ModalResult.OK);
 
 		}
 
